@@ -335,7 +335,7 @@ namespace ERP.EDIMilalor.InventoryChanges
             var strInfo = inventoryChange.GeInfo();
 
             var xml = inventoryChange.GetXml();
-            var client = new RestClient("https://b2b.paper-supplier.example/WebservicesB2B/Inventory.asmx/InventoryChange");
+            var client = new RestClient(AppSettings.GetValue("SupplierService:BaseAddress") + "Inventory.asmx/InventoryChange");
             var request = new RestRequest()
             {
                 Timeout = System.Threading.Timeout.InfiniteTimeSpan

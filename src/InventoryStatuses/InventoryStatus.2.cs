@@ -182,7 +182,7 @@ namespace ERP.EDIMilalor.InventoryStatuses
 
 			var strInfo = invStatusMsg.GeInfo();
 			var strXml = invStatusMsg.GetXml();
-			var options = new RestClient("https://b2b.paper-supplier.example/WebservicesB2B/Inventory.asmx/InventoryStatus");
+			var options = new RestClient(Domain.AppSettings.GetValue("SupplierService:BaseAddress") + "Inventory.asmx/InventoryStatus");
 			var request = new RestRequest();
 			request.Timeout = Timeout.InfiniteTimeSpan;
 			request.Method = Method.Post;

@@ -1,0 +1,7 @@
+namespace ERP.DomainModel.Common.Sale
+{
+    public enum AdditionalFieldDefinitions
+    {
+        PaperSKU = 6
+    }
+}
