@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Xml.Linq;
 
 var builder = WebApplication.CreateBuilder(args);
+builder.Logging.SetMinimumLevel(LogLevel.Warning);
 var app = builder.Build();
 string deliveries = Path.GetFullPath(app.Configuration["deliveries"] ?? Path.Combine(app.Environment.ContentRootPath, "deliveries"));
 string received = Path.GetFullPath(app.Configuration["received"] ?? Path.Combine(app.Environment.ContentRootPath, "received"));
