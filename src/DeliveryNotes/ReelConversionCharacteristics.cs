@@ -3,6 +3,7 @@ using ERP.Domain.Components;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 
@@ -266,8 +267,8 @@ namespace ERP.EDIMilalor.DeliveryNotes
 			ProductTransactionRow productTransactionRow = new ProductTransactionRow();
             productTransactionRow.IsSuspended = true; //allow printing before closing
 			// Line quantity is the per-package quantity times the package count, e.g. 850.5 × 4 =
-			// 3402. decimal.Parse follows the current culture's decimal separator.
-			decimal quantity = decimal.Parse(deliveryMessageLineItem.Quantity.Value.Text) * deliveryMessageLineItem.NumberOfPackages;
+			// 3402. The XML always writes a point, so it is parsed culture-independently.
+			decimal quantity = decimal.Parse(deliveryMessageLineItem.Quantity.Value.Text, CultureInfo.InvariantCulture) * deliveryMessageLineItem.NumberOfPackages;
             ERP.Database.Product product = _getProduct(deliveryMessageLineItem.Product, dbContext);
 			// A null result tells the caller to abort the whole note.
 			if(product == null)
@@ -332,7 +333,7 @@ namespace ERP.EDIMilalor.DeliveryNotes
 				pallet.DepositLocationId = dbContext.Deposits.Where(x => x.Id == depositId).Select(x => x.DefaultInboundLocationId).First().GetValueOrDefault(123);
 				pallet.HasBeenDownloaded = false;
 				pallet.HasBeenPrinted = false;
-				pallet.Quantity = decimal.Parse(deliveryMessageLineItem.Quantity.Value.Text);
+				pallet.Quantity = decimal.Parse(deliveryMessageLineItem.Quantity.Value.Text, CultureInfo.InvariantCulture);
 				// Linking the pallet back to the row lets Entity Framework insert rows and pallets
 				// together in one save.
 				pallet.InboundProductTransactionRow = productTransactionRow;

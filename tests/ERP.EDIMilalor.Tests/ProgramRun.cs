@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace ERP.EDIMilalor.Tests
 {
@@ -35,6 +37,8 @@ namespace ERP.EDIMilalor.Tests
                 start.ArgumentList.Add(arg);
             }
             start.Environment["HOME"] = Folder;
+            // An Italian machine writes decimals with a comma: the program must not depend on it.
+            start.Environment["LANG"] = "it_IT.UTF-8";
             using (var process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();
@@ -69,7 +73,7 @@ namespace ERP.EDIMilalor.Tests
                     {
                         var values = new object[reader.FieldCount];
                         reader.GetValues(values);
-                        rows.Add(string.Join("|", values));
+                        rows.Add(string.Join("|", values.Select(x => Convert.ToString(x, CultureInfo.InvariantCulture))));
                     }
                 }
             }
