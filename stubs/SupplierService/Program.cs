@@ -33,9 +33,10 @@ async Task<XDocument> ReadMessage(HttpRequest request, string kind)
     try { login = Named(XDocument.Parse(form["strInfo"].ToString()), "Login").FirstOrDefault()?.Value; } catch (System.Xml.XmlException) { }
     try
     {
-        var message = XDocument.Parse(form["strXml"].ToString());
+        string text = form["strXml"].ToString();
+        var message = XDocument.Parse(text);
         string file = Path.Combine(received, $"{kind}_{DateTime.Now:yyyyMMddHHmmssfffffff}.xml");
-        message.Save(file);
+        File.WriteAllText(file, text);
         Console.WriteLine($"{kind} from {login ?? "(no login)"} kept as {file}");
         return message;
     }
