@@ -189,9 +189,9 @@ namespace ERP.EDIMilalor.InventoryStatuses
 			request.AddHeader("Content-Type", "application/x-www-form-urlencoded");
 			request.AddParameter("strInfo", strInfo, true);
 			request.AddParameter("strXml", strXml, true);
-			// The "hh" format is a 12-hour clock without AM/PM, so morning and evening runs at the
-			// same clock time produce the same file name and overwrite each other.
-			var dateTime = DateTime.Now.ToString("ddMMyyyyhhmmss");
+			// The "HH" format is a 24-hour clock, so morning and evening runs at the same clock time
+			// get different file names.
+			var dateTime = DateTime.Now.ToString("ddMMyyyyHHmmss");
 			// WriteAllText does not create folders, so Desktop\EDI\InventoryStatus must already
 			// exist or this throws before anything is sent.
 			File.WriteAllText(Path.Combine($@"{Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop)}", @"EDI", @"InventoryStatus", dateTime + ".xml"), strXml);
