@@ -1,5 +1,4 @@
 using System;
-using System.Data.Common;
 using System.Data.Entity;
 using System.Data.Entity.Core.Common;
 using System.Data.SQLite;

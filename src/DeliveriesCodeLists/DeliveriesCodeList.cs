@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
-using System.Xml;
 using System.Xml.Serialization;
 using ERP.Domain;
 using RestSharp;
@@ -40,27 +39,11 @@ namespace ERP.EDIMilalor.DeliveriesCodeLists
         public StrInfo StrInfo { get; set; } = new StrInfo();
 
         /// <summary>
-        /// Serializes only the AuthInfo object, sent as the "strInfo" form field, as one bare
-        /// fragment with no XML declaration and no namespace declarations.
+        /// Serializes only the AuthInfo object, sent as the "strInfo" form field.
         /// </summary>
         public string GeInfo()
         {
-            var xmlSerializer = new XmlSerializer(StrInfo.AuthInfo.GetType());
-            var xmlNamespaces = new XmlSerializerNamespaces(new[] { new XmlQualifiedName() });
-            var settings = new XmlWriterSettings
-            {
-                Indent = false,
-                OmitXmlDeclaration = true
-            };
-
-            using (var stringWriter = new StringWriter())
-            {
-                using (var xmlWriter = XmlWriter.Create(stringWriter, settings))
-                {
-                    xmlSerializer.Serialize(xmlWriter, StrInfo.AuthInfo, xmlNamespaces);
-                }
-                return stringWriter.ToString();
-            }
+            return XmlFragment.Serialize(StrInfo.AuthInfo);
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
-using System.Xml;
 using System.Xml.Serialization;
 using ERP.Database;
 using ERP.Domain;
@@ -41,7 +40,7 @@ namespace ERP.EDIMilalor.GoodReceipts
         /// </summary>
         public string GeInfo()
         {
-            return _serialize(Body.GoodReceiptEnvelopeBody.StrInfo.AuthInfo);
+            return XmlFragment.Serialize(Body.GoodReceiptEnvelopeBody.StrInfo.AuthInfo);
         }
 
         /// <summary>
@@ -49,27 +48,7 @@ namespace ERP.EDIMilalor.GoodReceipts
         /// </summary>
         public string GetXml()
         {
-            return _serialize(Body.GoodReceiptEnvelopeBody.StrXml.GoodsReceipt);
-        }
-
-        private static string _serialize(object value)
-        {
-            var xmlSerializer = new XmlSerializer(value.GetType());
-            var xmlNamespaces = new XmlSerializerNamespaces(new[] { new XmlQualifiedName() });
-            var settings = new XmlWriterSettings
-            {
-                Indent = false,
-                OmitXmlDeclaration = true
-            };
-
-            using (var stringWriter = new StringWriter())
-            {
-                using (var xmlWriter = XmlWriter.Create(stringWriter, settings))
-                {
-                    xmlSerializer.Serialize(xmlWriter, value, xmlNamespaces);
-                }
-                return stringWriter.ToString();
-            }
+            return XmlFragment.Serialize(Body.GoodReceiptEnvelopeBody.StrXml.GoodsReceipt);
         }
 
         /// <summary>
