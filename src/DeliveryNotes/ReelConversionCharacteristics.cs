@@ -22,7 +22,7 @@ namespace ERP.EDIMilalor.DeliveryNotes
 		[XmlElement(ElementName="ReelLength")]
 		public ReelLength ReelLength { get; set; }
 		[XmlElement(ElementName="AdditionalText")]
-		public int AdditionalText { get; set; }
+		public string AdditionalText { get; set; }
 	}
 
 	[XmlRoot(ElementName="Reel")]

@@ -29,6 +29,7 @@ namespace ERP.EDIMilalor.Tests
         <Reel><ReelConversionCharacteristics>
           <ReelWidth><Value UOM=""Millimeter"">{x.Width}</Value></ReelWidth>
           <ReelDiameter><Value UOM=""Millimeter"">{x.Diameter}</Value></ReelDiameter>
+          <AdditionalText>Core 76 mm</AdditionalText>
         </ReelConversionCharacteristics></Reel>
       </Paper>
     </Product>
