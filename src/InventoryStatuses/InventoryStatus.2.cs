@@ -192,8 +192,9 @@ namespace ERP.EDIMilalor.InventoryStatuses
 			// The "HH" format is a 24-hour clock, so morning and evening runs at the same clock time
 			// get different file names.
 			var dateTime = DateTime.Now.ToString("ddMMyyyyHHmmss");
-			// WriteAllText does not create folders, so Desktop\EDI\InventoryStatus must already
-			// exist or this throws before anything is sent.
+			// WriteAllText does not create folders, so Desktop\EDI\InventoryStatus is created first
+			// when it is missing.
+			Directory.CreateDirectory(Path.Combine($@"{Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop)}", @"EDI", @"InventoryStatus"));
 			File.WriteAllText(Path.Combine($@"{Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop)}", @"EDI", @"InventoryStatus", dateTime + ".xml"), strXml);
 			Console.WriteLine("CreatedFile " + Path.Combine($@"{Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop)}", @"EDI", @"InventoryStatus", dateTime + ".xml"));
 			try

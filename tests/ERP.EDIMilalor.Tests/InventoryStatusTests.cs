@@ -37,10 +37,12 @@ INSERT INTO Pallets (Id, ExternalReference, ProductId, Quantity, InboundProductT
     (209, 'P2C{id}JJJJ', 2, 100, 4, NULL, 0);
 INSERT INTO AdditionalFields (AdditionalFieldDefinitionId, RecordId, Value) VALUES (6, 200, 'SKU1-{id}'), (6, 201, 'SKU1B-{id}'), (6, 204, 'SKU2-{id}');"))
             {
+                // The program creates its missing log folder.
+                string folder = Path.Combine(run.Desktop, "EDI", "InventoryStatus");
+                Directory.Delete(folder);
                 DateTime started = DateTime.Now;
                 string output = run.Run("-m", "SendInventory");
 
-                string folder = Path.Combine(run.Desktop, "EDI", "InventoryStatus");
                 var created = Regex.Matches(output, "CreatedFile (.*)").Select(x => x.Groups[1].Value.Trim()).ToList();
                 Assert.Equal(2, created.Count);
                 string name = Path.GetFileNameWithoutExtension(created[0]);
