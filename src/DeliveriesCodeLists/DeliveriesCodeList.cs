@@ -41,7 +41,7 @@ namespace ERP.EDIMilalor.DeliveriesCodeLists
         /// <summary>
         /// Serializes only the AuthInfo object, sent as the "strInfo" form field.
         /// </summary>
-        public string GeInfo()
+        public string GetInfo()
         {
             return XmlFragment.Serialize(StrInfo.AuthInfo);
         }
@@ -65,7 +65,7 @@ namespace ERP.EDIMilalor.DeliveriesCodeLists
             request.Timeout = System.Threading.Timeout.InfiniteTimeSpan;
             request.Method = Method.Post;
             request.AddHeader("Content-Type", "application/x-www-form-urlencoded");
-            request.AddParameter("strInfo", new DeliveriesCodeList().GeInfo(), true);
+            request.AddParameter("strInfo", new DeliveriesCodeList().GetInfo(), true);
             foreach (var field in fields)
             {
                 request.AddParameter(field.Name, field.Value, true);

@@ -22,7 +22,7 @@ namespace ERP.EDIMilalor.GoodReceipts
     }
     
     /// <summary>
-    /// Serialized alone as the strInfo field by InventoryChange.GeInfo. The default values set here
+    /// Serialized alone as the strInfo field by InventoryChange.GetInfo. The default values set here
     /// are the ones sent, because Send never overrides them.
     /// </summary>
     [XmlRoot(ElementName="AuthInfo")]

@@ -38,7 +38,7 @@ namespace ERP.EDIMilalor.GoodReceipts
         /// <summary>
         /// Serializes only the AuthInfo object, sent as the "strInfo" form field.
         /// </summary>
-        public string GeInfo()
+        public string GetInfo()
         {
             return XmlFragment.Serialize(Body.GoodReceiptEnvelopeBody.StrInfo.AuthInfo);
         }
@@ -74,7 +74,7 @@ namespace ERP.EDIMilalor.GoodReceipts
             goodsReceipt.GoodsReceiptSummary.TotalQuantity.Value.Text =
                 param.ProductTransactionRows.Where(x => !x.IsDeleted).Sum(x => x.MainQuantity).ToString("0");
 
-            var strInfo = goodReceipt.GeInfo();
+            var strInfo = goodReceipt.GetInfo();
             var xml = goodReceipt.GetXml();
             var client = new RestClient(AppSettings.GetValue("SupplierService:BaseAddress") + "GoodsReceipt.asmx/GoodReceipt");
             var request = new RestRequest()

@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 namespace ERP.EDIMilalor.InventoryChanges
 {
     /// <summary>
-    /// Serialized alone by GeInfo as the strInfo form value. The default CustomerCode matches the
+    /// Serialized alone by GetInfo as the strInfo form value. The default CustomerCode matches the
     /// location code written in the report header.
     /// </summary>
     [XmlRoot(ElementName = "AuthInfo")]

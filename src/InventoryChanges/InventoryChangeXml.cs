@@ -144,7 +144,7 @@ namespace ERP.EDIMilalor.InventoryChanges
 		/// and the settings drop the XML declaration and indentation, so the result is one bare
 		/// AuthInfo fragment.
 		/// </summary>
-		public string GeInfo()
+		public string GetInfo()
         {
             var xmlSerializer = new XmlSerializer(Body.InventoryChangeEnvelopeBody.StrInfo.AuthInfo.GetType());
             var xmlNamespaces = new XmlSerializerNamespaces(new[] { new XmlQualifiedName() });
@@ -167,7 +167,7 @@ namespace ERP.EDIMilalor.InventoryChanges
         /// <summary>
         /// Serializes only the inner InventoryChange document, which is sent as the "strXml" form
         /// field. The SOAP envelope around it is never written out. It uses the same namespace and
-        /// writer settings as GeInfo.
+        /// writer settings as GetInfo.
         /// </summary>
         public string GetXml()
         {
@@ -332,7 +332,7 @@ namespace ERP.EDIMilalor.InventoryChanges
                     Response = "SKIPPED"
                 };
             }
-            var strInfo = inventoryChange.GeInfo();
+            var strInfo = inventoryChange.GetInfo();
 
             var xml = inventoryChange.GetXml();
             var client = new RestClient(AppSettings.GetValue("SupplierService:BaseAddress") + "Inventory.asmx/InventoryChange");

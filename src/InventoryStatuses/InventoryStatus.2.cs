@@ -17,7 +17,7 @@ namespace ERP.EDIMilalor.InventoryStatuses
 {
 	/// <summary>
 	/// Serialized as a SOAP-style "Envelope" root; only the nested AuthInfo and inventory body are
-	/// ever serialized, separately, by GeInfo and GetXml.
+	/// ever serialized, separately, by GetInfo and GetXml.
 	/// </summary>
 	[XmlRoot(ElementName="Envelope")]
 	public class InventoryStatus
@@ -43,7 +43,7 @@ namespace ERP.EDIMilalor.InventoryStatuses
 		/// Returns the AuthInfo element alone as one unindented line with no XML declaration and no
 		/// namespace attributes, ready to post as the strInfo form field.
 		/// </summary>
-		public string GeInfo()
+		public string GetInfo()
 		{
 			var xmlserializer = new XmlSerializer(Body.InventoryStatusEnvelopeBody.StrInfo.AuthInfo.GetType());
 			// An empty namespace list stops XmlSerializer from adding the default xsi and xsd
@@ -65,7 +65,7 @@ namespace ERP.EDIMilalor.InventoryStatuses
 		}
 
 		/// <summary>
-		/// Same shape as GeInfo but for the inventory body; any serialization failure is swallowed
+		/// Same shape as GetInfo but for the inventory body; any serialization failure is swallowed
 		/// and yields an empty string, which is then posted as strXml.
 		/// </summary>
 		public string GetXml()
@@ -180,7 +180,7 @@ namespace ERP.EDIMilalor.InventoryStatuses
 			invStatusMsg.Body.InventoryStatusEnvelopeBody.StrXml.InventoryStatusBody.InventoryStatusSummary.TotalQuantity.Value.UOM = "reels";
 			invStatusMsg.Body.InventoryStatusEnvelopeBody.StrXml.InventoryStatusBody.InventoryStatusSummary.TotalQuantity.Value.Text = invStatusMsg.Body.InventoryStatusEnvelopeBody.StrXml.InventoryStatusBody.InventoryStatusLineItem.Sum(x => x.Product.ProductReference.Count).ToString();
 
-			var strInfo = invStatusMsg.GeInfo();
+			var strInfo = invStatusMsg.GetInfo();
 			var strXml = invStatusMsg.GetXml();
 			var options = new RestClient(Domain.AppSettings.GetValue("SupplierService:BaseAddress") + "Inventory.asmx/InventoryStatus");
 			var request = new RestRequest();
