@@ -1,5 +1,6 @@
 using ERP.Database;
 using ERP.Domain.Components;
+using ERP.DomainModel.Common.Sale;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -247,7 +248,7 @@ namespace ERP.EDIMilalor.DeliveryNotes
 
 						AdditionalField additionalFieldPalletSku = new AdditionalField()
 						{
-							AdditionalFieldDefinitionId = 6,
+							AdditionalFieldDefinitionId = (int)AdditionalFieldDefinitions.PaperSKU,
 							Value = _getPalletSku(DeliveryMessage.DeliveryMessageLineItem.Where(x => x.DeliveryMessageLineItemNumber == productTransactionRow.RowNumber).First().Product),
 							RecordId = productTransactionRowPallet.PalletId
 						};

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Serialization;
 using ERP.Database;
+using ERP.DomainModel.Common.Sale;
 using RestSharp;
 using LinqKit;
 
@@ -248,12 +249,12 @@ namespace ERP.EDIMilalor.InventoryStatuses
 		}
 
 		/// <summary>
-		/// Returns the value of additional field definition 6 recorded against the pallet id, or
+		/// Returns the value of the PaperSKU additional field recorded against the pallet id, or
 		/// null when there is none.
 		/// </summary>
 		private static string _getPalletSkuCode(int palletId, ErpDatabaseContainer dbContext)
 		{
-			return dbContext.AdditionalFields.Where(x => x.RecordId == palletId && x.AdditionalFieldDefinitionId == 6 && !x.IsDeleted).Select(x => x.Value).FirstOrDefault();
+			return dbContext.AdditionalFields.Where(x => x.RecordId == palletId && x.AdditionalFieldDefinitionId == (int)AdditionalFieldDefinitions.PaperSKU && !x.IsDeleted).Select(x => x.Value).FirstOrDefault();
 		}
 
 		private static bool _isProductVMI(int productId, ErpDatabaseContainer dbContext)
