@@ -393,12 +393,7 @@ namespace ERP.EDIMilalor.DeliveryNotes
         {
 			// Returns the newest (highest id) open, non-deleted row for the product on a
 			// non-deleted order, or null.
-			PurchaseOrderRow purchaseOrderRow = dbContext.PurchaseOrderRows.Where(x => !x.IsClosed && !x.PurchaseOrder.IsDeleted && x.ProductId == productId && !x.IsDeleted).OrderByDescending(x => x.Id).FirstOrDefault();
-			if (purchaseOrderRow == null)
-			{
-				return null;
-			}
-			return purchaseOrderRow;
+			return dbContext.PurchaseOrderRows.Where(x => !x.IsClosed && !x.PurchaseOrder.IsDeleted && x.ProductId == productId && !x.IsDeleted).OrderByDescending(x => x.Id).FirstOrDefault();
 		}
 
 		private ProductTransaction _getExistingDocument(string documentNumber, ErpDatabaseContainer dbContext)

@@ -159,7 +159,6 @@ namespace ERP.EDIMilalor.InventoryChanges
                 using (var xmlWriter = XmlWriter.Create(stringWriter,settings))
                 {
                     xmlSerializer.Serialize(xmlWriter, Body.InventoryChangeEnvelopeBody.StrInfo.AuthInfo, xmlNamespaces);
-                    xmlWriter.ToString();
                 }
                 return stringWriter.ToString();
             }
@@ -187,7 +186,6 @@ namespace ERP.EDIMilalor.InventoryChanges
                     {
                         xmlSerializer.Serialize(xmlWriter, Body.InventoryChangeEnvelopeBody.StrXml.InventoryChangeXml,
                             xmlNamespaces);
-                        xmlWriter.ToString();
                     }
 
                     return stringWriter.ToString();
@@ -295,7 +293,7 @@ namespace ERP.EDIMilalor.InventoryChanges
                                 // kilograms, for example -512.6 becomes "513", so both negative
                                 // and positive movements report a positive weight.
                                 item.Product.ProductReference.Quantity.Value.Text =
-                                    Math.Abs(pallet?.Quantity ?? 0).ToString("0") ?? string.Empty;
+                                    Math.Abs(pallet.Quantity).ToString("0");
 
                                 // A pallet without a live SKU additional field gets no line and
                                 // uses no line number.

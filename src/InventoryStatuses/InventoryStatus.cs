@@ -59,7 +59,6 @@ namespace ERP.EDIMilalor.InventoryStatuses
 			using (var writer = XmlWriter.Create(stringWriter, settings))
 			{
 				xmlserializer.Serialize(writer, Body.InventoryStatusEnvelopeBody.StrInfo.AuthInfo, ns);
-				writer.ToString();
 			}
 
 			return stringWriter.ToString();
@@ -84,7 +83,6 @@ namespace ERP.EDIMilalor.InventoryStatuses
 				using (var writer = XmlWriter.Create(stringWriter, settings))
 				{
 					xmlserializer.Serialize(writer, Body.InventoryStatusEnvelopeBody.StrXml.InventoryStatusBody, ns);
-					writer.ToString();
 				}
 
 				return stringWriter.ToString();
@@ -195,9 +193,9 @@ namespace ERP.EDIMilalor.InventoryStatuses
 			var dateTime = DateTime.Now.ToString("ddMMyyyyHHmmss");
 			// WriteAllText does not create folders, so Desktop\EDI\InventoryStatus is created first
 			// when it is missing.
-			Directory.CreateDirectory(Path.Combine($@"{Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop)}", @"EDI", @"InventoryStatus"));
-			File.WriteAllText(Path.Combine($@"{Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop)}", @"EDI", @"InventoryStatus", dateTime + ".xml"), strXml);
-			Console.WriteLine("CreatedFile " + Path.Combine($@"{Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop)}", @"EDI", @"InventoryStatus", dateTime + ".xml"));
+			Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "EDI", "InventoryStatus"));
+			File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "EDI", "InventoryStatus", dateTime + ".xml"), strXml);
+			Console.WriteLine("CreatedFile " + Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "EDI", "InventoryStatus", dateTime + ".xml"));
 			try
 			{
 				var response = await options.ExecuteAsync(request);
@@ -213,8 +211,8 @@ namespace ERP.EDIMilalor.InventoryStatuses
 					using (TextReader reader = new StringReader(WebUtility.HtmlDecode(response.Content)))
 					{
 
-						File.WriteAllText(Path.Combine($@"{Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop)}", @"EDI", @"InventoryStatus", dateTime + "_response.xml"), WebUtility.HtmlDecode(response.Content));
-						Console.WriteLine("CreatedFile " + Path.Combine($@"{Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop)}", @"EDI", @"InventoryStatus", dateTime + "_response.xml"));
+						File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "EDI", "InventoryStatus", dateTime + "_response.xml"), WebUtility.HtmlDecode(response.Content));
+						Console.WriteLine("CreatedFile " + Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "EDI", "InventoryStatus", dateTime + "_response.xml"));
 						return (InventoryStatusResponse)serializer.Deserialize(reader);
 					}
 
