@@ -36,7 +36,7 @@ namespace ERP.EDIMilalor
             // Connections use TLS 1.2 for every HTTPS call made later in the run.
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-            bool _showHelp = false;
+            bool showHelp = false;
 
             var p = new OptionSet() {
                 {   "s|startDate=", "StartDate",
@@ -48,7 +48,7 @@ namespace ERP.EDIMilalor
                { "d|documentNumber=", "DocumentNumber GoodReceipt",
                    v => _documentNumber = v },
                 { "h|help",  "",
-                   v => _showHelp = v != null }
+                   v => showHelp = v != null }
             };
 
             // A malformed option stops the run before any data is read or sent.
@@ -64,7 +64,7 @@ namespace ERP.EDIMilalor
                 return;
             }
 
-            if (_showHelp)
+            if (showHelp)
             {
                 ShowHelp(p);
                 return;

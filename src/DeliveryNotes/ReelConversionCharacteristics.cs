@@ -181,11 +181,11 @@ namespace ERP.EDIMilalor.DeliveryNotes
 				// Only the first line's purchase order reference decides this. If it contains
 				// "VMI", the deposit is taken from the supplier record, otherwise 9. `.Value`
 				// throws when that supplier has no deposit set.
-				productTransaction.DepositId = _hasPurchaseOrder(DeliveryMessage.DeliveryMessageLineItem, dbContext) ? dbContext.Suppliers.Where(x => x.Id == 597).Select(x => x.DepositId).First().Value : 9;
+				productTransaction.DepositId = _hasVmiPurchaseOrder(DeliveryMessage.DeliveryMessageLineItem, dbContext) ? dbContext.Suppliers.Where(x => x.Id == 597).Select(x => x.DepositId).First().Value : 9;
 				productTransaction.StateId = 13; //pending
 				// The same first-line test also chooses the transaction type: the one coded "M1",
 				// or 65 otherwise.
-				productTransaction.TransactionTypeId = _hasPurchaseOrder(DeliveryMessage.DeliveryMessageLineItem, dbContext) ? dbContext.TransactionTypes.Where(x => x.Code == "M1").Select(x => x.Id).First() : 65;
+				productTransaction.TransactionTypeId = _hasVmiPurchaseOrder(DeliveryMessage.DeliveryMessageLineItem, dbContext) ? dbContext.TransactionTypes.Where(x => x.Code == "M1").Select(x => x.Id).First() : 65;
 				productTransaction.SupplierId = 597;
 
 				var supplier = dbContext.Suppliers.Include("SupplierPlants").Where(x => x.Id == 597).AsNoTracking().First();
@@ -379,7 +379,7 @@ namespace ERP.EDIMilalor.DeliveryNotes
 			return dbContext.AdditionalFields.Where(x => productIds.Contains(x.RecordId) & !x.IsDeleted & x.AdditionalFieldDefinitionId == 7 && x.Value == "1").Any();
         }
 
-		private bool _hasPurchaseOrder(List<DeliveryMessageLineItem> deliveryMessageLineItems, ErpDatabaseContainer dbContext)
+		private bool _hasVmiPurchaseOrder(List<DeliveryMessageLineItem> deliveryMessageLineItems, ErpDatabaseContainer dbContext)
         {
 			// Only the first line item is checked. An empty list makes First throw.
 			if (deliveryMessageLineItems.First().PurchaseOrderInformation.PurchaseOrderReference.Text.Contains("VMI"))

@@ -408,8 +408,8 @@ namespace ERP.EDIMilalor.InventoryChanges
         /// </summary>
         private static Pallet _getPallet(int palletId, ErpDatabaseContainer dbContext)
         {
-            var response = dbContext.Pallets.Where(x => x.Id == palletId  && !x.IsDeleted && x.InboundProductTransactionRow.ProductTransaction.TransactionType.Code == "M1" ).FirstOrDefault();
-            if (response == null)
+            var pallet = dbContext.Pallets.Where(x => x.Id == palletId  && !x.IsDeleted && x.InboundProductTransactionRow.ProductTransaction.TransactionType.Code == "M1" ).FirstOrDefault();
+            if (pallet == null)
             {
                 var childPallet = dbContext.Pallets.Where(x => x.Id == palletId && !x.IsDeleted).FirstOrDefault();
                 if (childPallet != null && childPallet.FatherPalletId.HasValue)
@@ -419,7 +419,7 @@ namespace ERP.EDIMilalor.InventoryChanges
                 }
             }
 
-            return response;
+            return pallet;
         }
 	}
 }

@@ -181,7 +181,7 @@ namespace ERP.EDIMilalor.InventoryStatuses
 
 			var strInfo = invStatusMsg.GetInfo();
 			var strXml = invStatusMsg.GetXml();
-			var options = new RestClient(Domain.AppSettings.GetValue("SupplierService:BaseAddress") + "Inventory.asmx/InventoryStatus");
+			var client = new RestClient(Domain.AppSettings.GetValue("SupplierService:BaseAddress") + "Inventory.asmx/InventoryStatus");
 			var request = new RestRequest();
 			request.Timeout = Timeout.InfiniteTimeSpan;
 			request.Method = Method.Post;
@@ -198,7 +198,7 @@ namespace ERP.EDIMilalor.InventoryStatuses
 			Console.WriteLine("CreatedFile " + Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "EDI", "InventoryStatus", dateTime + ".xml"));
 			try
 			{
-				var response = await options.ExecuteAsync(request);
+				var response = await client.ExecuteAsync(request);
 				if (response.StatusCode != HttpStatusCode.OK)
 				{
 					throw new Exception("Some Error Occured "+response.Content+" "+response.StatusDescription);
@@ -235,15 +235,15 @@ namespace ERP.EDIMilalor.InventoryStatuses
 		{
 			var yesterday = DateTime.Today.AddDays(-1);
 			// The product must belong to at least one live paper type product range.
-			Expression<Func<Pallet, bool>> f = x => dbContext.PaperTypeProductRanges.Any(y => !y.IsDeleted && !y.PaperType.IsDeleted && y.ProductId == x.ProductId);
+			Expression<Func<Pallet, bool>> isPaperProduct = x => dbContext.PaperTypeProductRanges.Any(y => !y.IsDeleted && !y.PaperType.IsDeleted && y.ProductId == x.ProductId);
 
 			// The product must have a live reference to supplier 597.
-			Expression<Func<Pallet, bool>> g = x => dbContext.ProductSupplierReferences.Any(z => z.ProductId == x.ProductId && z.SupplierId == 597 && !z.IsDeleted);
+			Expression<Func<Pallet, bool>> hasSupplierReference = x => dbContext.ProductSupplierReferences.Any(z => z.ProductId == x.ProductId && z.SupplierId == 597 && !z.IsDeleted);
 
-			Expression<Func<Pallet, bool>> h = x => x.InboundProductTransactionRow.ProductTransaction.TransactionType.Code == "M1";
+			Expression<Func<Pallet, bool>> isInboundM1 = x => x.InboundProductTransactionRow.ProductTransaction.TransactionType.Code == "M1";
 			// TruncateTime compares calendar days only, so the time of day on the document dates
 			// does not change the result.
-			return dbContext.Pallets.Where(PredicateBuilder.And(PredicateBuilder.And(PredicateBuilder.And(f, (x => !x.IsDeleted && (x.OutboundProductTransactionRowId == null || DbFunctions.TruncateTime(x.OutboundProductTransactionRow.ProductTransaction.DocumentDate) > DbFunctions.TruncateTime(yesterday)) && DbFunctions.TruncateTime(x.InboundProductTransactionRow.ProductTransaction.DocumentDate) <= DbFunctions.TruncateTime(yesterday) && !x.InboundProductTransactionRow.IsSuspended)), g), h)).Include("Product").ToList();
+			return dbContext.Pallets.Where(PredicateBuilder.And(PredicateBuilder.And(PredicateBuilder.And(isPaperProduct, (x => !x.IsDeleted && (x.OutboundProductTransactionRowId == null || DbFunctions.TruncateTime(x.OutboundProductTransactionRow.ProductTransaction.DocumentDate) > DbFunctions.TruncateTime(yesterday)) && DbFunctions.TruncateTime(x.InboundProductTransactionRow.ProductTransaction.DocumentDate) <= DbFunctions.TruncateTime(yesterday) && !x.InboundProductTransactionRow.IsSuspended)), hasSupplierReference), isInboundM1)).Include("Product").ToList();
 		}
 
 		/// <summary>
